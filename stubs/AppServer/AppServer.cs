@@ -47,8 +47,9 @@ namespace AppServer
 
 	/// <summary>
 	/// One instance per session: the session keeps the logged-in user and the chosen company.
+	/// Mono's host sends a FaultException's own text only with IncludeExceptionDetailInFaults.
 	/// </summary>
-	[ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+	[ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
 	public class AppService : IKNmRpicoWCF
 	{
 		/// <summary>
