@@ -41,13 +41,13 @@ namespace KNmRpicoBD
 	{
 		/// <summary>
 		/// WCF channel to the server. The contract requires a session, so server state from login
-		/// and AsignaEmpresa belongs to this channel and is lost when it is rebuilt.
+		/// and AsignaEmpresa belongs to this channel. InicializaServer sets both again when it rebuilds it.
 		/// </summary>
 		ServiceReference.IKNmRpicoWCF com;
 
 		string g_Txterror;
 		string g_valueA, g_valueB;
-		object g_data_in, g_data_out;
+		object g_data_in, g_data_out, g_empresa;
 		/// <summary>
 		/// Shown to the user when a session has gone idle too long or the connection is lost.
 		/// </summary>
@@ -312,18 +312,17 @@ namespace KNmRpicoBD
 			}
 			catch(CommunicationException e)
 			{
-				// Connection failures here return 0 with the message in p_txtError instead of
-				// throwing. InicializaServer treats only 1 as failure, so a login that cannot
-				// reach the server does not stop the retry.
+				// Connection failures here return 1, a failed login, with the message in
+				// p_txtError instead of throwing, so InicializaServer stops the retry.
 				p_data_out = 0;
 				p_txtError = e.Message;
-				return 0;
+				return 1;
 			}
 			catch(TimeoutException e)
 			{
 				p_data_out = 0;
 				p_txtError = e.Message;
-				return 0;
+				return 1;
 			}
 			catch (Exception e)
 			{
@@ -482,6 +481,7 @@ namespace KNmRpicoBD
 			{
 				object[] pData = (object[])pDataIN;
 				com.AsignaEmpresa(pData);
+				g_empresa = pDataIN;
 			}
 			catch (FaultException e)
 			{
@@ -574,24 +574,32 @@ namespace KNmRpicoBD
 			Set_Appserver(g_valueA, g_valueB );
 			
 			// Reconnect path: rebuilds the channel with the stored endpoint values and replays the
-			// last login with the stored input. A login result of 1 is turned into a COMException
-			// carrying the server's error text, so the retry that follows never runs on a failed
-			// login.
+			// last login with the stored input, then the last company assignment. A login result of
+			// 1 is turned into a COMException carrying the server's error text, so the retry that
+			// follows never runs on a failed login.
 			if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
 			{
 				throw new COMException(g_Txterror);
+			}
+			if (g_empresa != null)
+			{
+				AsignaEmpresa(g_empresa);
 			}
 		}
 
 		/// <summary>
 		/// Must be called before any other method, because com is null until then and every call
-		/// goes through it. Calling it again replaces the channel without closing the previous one.
+		/// goes through it. Calling it again aborts the previous channel before replacing it.
 		/// </summary>
 		public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 			
+			if (com != null)
+			{
+				((IClientChannel)com).Abort();
+			}
 			// The endpoint values are stored before the channel is created, so a later reconnect
 			// reuses them even if this construction throws.
 			com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRpicoWCF>(valueA, valueB).Channel;

@@ -178,7 +178,7 @@ namespace Tests
 			Drop();
 			Assert.Equal("S1", server.AS_GetRecords("Sedes", -1, out _, 0, null, ref parameters, ref ownerData));
 			server.Generic(new object[0], out object dataOut);
-			Assert.Equal(new object[] { User, null }, dataOut);
+			Assert.Equal(new object[] { User, "07" }, dataOut);
 			Drop();
 			Assert.Equal(0, server.EjecutarSQL(new object[] { "SELECT ? + 1", 1 }, out object rows, out _));
 			Assert.Equal(new object[] { 2L }, rows);
@@ -201,10 +201,10 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ProgramLoginAfterTheHostClosedAnswersZeroWithTheErrorText()
+		public void ProgramLoginAfterTheHostClosedAnswersOneWithTheErrorText()
 		{
 			host.Close();
-			Assert.Equal(0, server.ProgramLogin(new object[] { User, Password }, out _, out string error));
+			Assert.Equal(1, server.ProgramLogin(new object[] { User, Password }, out _, out string error));
 			Assert.NotEmpty(error);
 			server.Dispose();
 		}
