@@ -46,12 +46,12 @@ namespace KNmRpicoBD
 		ServiceReference.IKNmRpicoWCF com;
 
 		string g_Txterror;
-		string g_valueA, g_valueB;
+		string g_address, g_serviceName;
 		object g_data_in, g_data_out, g_empresa;
 		/// <summary>
 		/// Shown to the user when a session has gone idle too long or the connection is lost.
 		/// </summary>
-		string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+		string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 		public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
 		{
@@ -174,7 +174,7 @@ namespace KNmRpicoBD
 			{
 				// Unlike ApplyUpdates and GetRecords, a timeout here is not retried. It is
 				// reported with the inactivity message, which tells the user to log in again.
-				throw new COMException(e.GetType().FullName + Message);
+				throw new COMException(e.GetType().FullName + InactivityMessage);
 			}
 			catch (Exception e)
 			{
@@ -201,7 +201,7 @@ namespace KNmRpicoBD
 			}
 			catch (TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + Message);
+				throw new COMException(e.GetType().FullName + InactivityMessage);
 			}
 			catch (Exception e)
 			{
@@ -229,7 +229,7 @@ namespace KNmRpicoBD
 			}
 			catch (TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + Message);
+				throw new COMException(e.GetType().FullName + InactivityMessage);
 			}
 			catch (Exception e)
 			{
@@ -257,7 +257,7 @@ namespace KNmRpicoBD
 			}
 			catch (TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + Message);
+				throw new COMException(e.GetType().FullName + InactivityMessage);
 			}
 			catch (Exception e)
 			{
@@ -284,7 +284,7 @@ namespace KNmRpicoBD
 			}
 			catch (TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + Message);
+				throw new COMException(e.GetType().FullName + InactivityMessage);
 			}
 			catch (Exception e)
 			{
@@ -359,11 +359,11 @@ namespace KNmRpicoBD
 			}
 			catch (CommunicationException e)
 			{
-				throw new COMException(e.GetType().FullName + Message);
+				throw new COMException(e.GetType().FullName + InactivityMessage);
 			}
 			catch (TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + Message);
+				throw new COMException(e.GetType().FullName + InactivityMessage);
 			}
             catch (Exception e)
             {
@@ -385,11 +385,11 @@ namespace KNmRpicoBD
 			{
 				// These methods separate the exception type name from the message with two spaces.
 				// The earlier methods join them directly.
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
 			catch (TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
             catch (Exception e)
             {
@@ -409,11 +409,11 @@ namespace KNmRpicoBD
 			}
 			catch (CommunicationException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
 			catch (TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
             catch (Exception e)
             {
@@ -435,11 +435,11 @@ namespace KNmRpicoBD
 			}
 			catch (CommunicationException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
 			catch (TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
             catch (Exception e)
             {
@@ -463,11 +463,11 @@ namespace KNmRpicoBD
 			}
 			catch (CommunicationException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
 			catch (TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
             catch (Exception e)
             {
@@ -489,11 +489,11 @@ namespace KNmRpicoBD
 			}
 			catch (CommunicationException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
 			catch (TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
             catch (Exception e)
             {
@@ -553,11 +553,11 @@ namespace KNmRpicoBD
 			}
 			catch(CommunicationException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
 			catch(TimeoutException e)
 			{
-				throw new COMException(e.GetType().FullName + "  " + Message);
+				throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
 			}
 			catch (Exception e)
             {
@@ -571,7 +571,7 @@ namespace KNmRpicoBD
 		{
 			// Uses the values saved by the last Set_Appserver call. If Set_Appserver has never
 			// run, both are null and the wrapper gets null arguments.
-			Set_Appserver(g_valueA, g_valueB );
+			Set_Appserver(g_address, g_serviceName);
 			
 			// Reconnect path: rebuilds the channel with the stored endpoint values and replays the
 			// last login with the stored input, then the last company assignment. A login result of
@@ -593,8 +593,8 @@ namespace KNmRpicoBD
 		/// </summary>
 		public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_address = valueA;
+            g_serviceName = valueB;
 			
 			if (com != null)
 			{

@@ -8,16 +8,16 @@ namespace KactusDiscovery
 	public class ServiceWrapper<T>
 	{
 		/// <summary>
-		/// Channel to the service at net.tcp://{valueA}/{valueB}.
+		/// Channel to the service at net.tcp://{address}/{serviceName}.
 		/// </summary>
 		public T Channel { get; private set; }
 
 		/// <summary>
-		/// valueA is the server's host and port, valueB the service's name.
+		/// address is the server's host and port, serviceName the service's name.
 		/// </summary>
-		public ServiceWrapper(string valueA, string valueB)
+		public ServiceWrapper(string address, string serviceName)
 		{
-			var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+			var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + address + "/" + serviceName));
 			Channel = factory.CreateChannel();
 		}
 	}
