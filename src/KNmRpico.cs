@@ -102,7 +102,7 @@ namespace KNmRpicoBD
 			object[] TmpPar;
 			// A COM SAFEARRAY of VARIANTs arrives as object[] and is passed as is. Any other
 			// scalar is wrapped so the contract's object[] parameter is satisfied.
-			if (Params is object[] && !(Params is DBNull))
+			if (Params is object[])
 			{
 				TmpPar = (object[]) Params;			
 			}
@@ -151,10 +151,9 @@ namespace KNmRpicoBD
 		
 		public object AS_DataRequest(string ProviderName, object Data)
 		{
-			object[] TmpPar;
 			// Anything that is not DBNull must already be an object[]. Otherwise the cast throws
 			// before the try, outside the COMException mapping.
-			TmpPar = !(Data is DBNull) ? (object[]) Data : TmpPar = new object[] { "" };
+			object[] TmpPar = !(Data is DBNull) ? (object[]) Data : new object[] { "" };
 			try
 			{
 				
@@ -454,8 +453,7 @@ namespace KNmRpicoBD
 				// Callers must pass an array. Any other VARIANT fails the cast and is reported as
 				// an InvalidCastException message.
 				object[] pData = (object[])pDataIN;
-				var valor = com.GenerarRMT(pData);
-				return valor;
+				return com.GenerarRMT(pData);
 			}
 			catch (FaultException e)
 			{
@@ -593,6 +591,8 @@ namespace KNmRpicoBD
 		/// </summary>
 		public void Set_Appserver(string valueA, string valueB)
         {
+			// The endpoint values are stored before the channel is created, so a later reconnect
+			// reuses them even if this construction throws.
             g_address = valueA;
             g_serviceName = valueB;
 			
@@ -600,8 +600,6 @@ namespace KNmRpicoBD
 			{
 				((IClientChannel)com).Abort();
 			}
-			// The endpoint values are stored before the channel is created, so a later reconnect
-			// reuses them even if this construction throws.
 			com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRpicoWCF>(valueA, valueB).Channel;
         }
 

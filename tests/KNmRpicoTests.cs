@@ -10,7 +10,7 @@ namespace Tests
 {
 	/// <summary>
 	/// Calls KNmRpico as a COM client does, against the stand-in server opened in this process on a free
-	/// loopback port: Set_Appserver, ProgramLogin, then the job.
+	/// loopback port: Set_Appserver, ProgramLogin, then the call under test.
 	/// </summary>
 	public class KNmRpicoTests : IDisposable
 	{
